@@ -1,0 +1,52 @@
+using UnityEngine;
+
+public class HealthMeter : ValueIcon {
+  private bool gameOver;
+  private float healthValue, maxHealth;
+  private Color colorOfText;
+
+  public static HealthMeter Instance;
+  
+	// Use this for initialization
+	void Start () {
+    base.Start();
+    Instance = this;
+    gameOver = false;
+    Value = healthValue = maxHealth = maxValue;
+  }
+
+  void flashColors() {
+    outerColor.a = outerColor.g = outerColor.b = 1.0f;
+    colorOfText.r = 1.0f;
+  }
+
+  public void Refill(float bonus) {
+    flashColors();
+    healthValue += bonus;
+    Value = healthValue;
+  }
+
+  public void Penalty(float malus) {
+    flashColors();
+    healthValue -= malus;
+    Value = healthValue;
+  }
+
+	// Update is called once per frame
+  void Update () {
+    if (gameOver)
+      return;
+
+    float dt = Time.deltaTime * 0.5f;
+    outerColor.b = Mathf.Max(outerColor.b - Time.deltaTime, 0.0f);
+    outerColor.g = Mathf.Max(outerColor.g - Time.deltaTime, 0.0f);
+    outerColor.a = Mathf.Max(outerColor.a - Time.deltaTime, 0.235f);
+
+    if (healthValue <= 0.0f) {
+          gameOver = true;
+		UnityEngine.Time.timeScale = Indestructible<Settings>.Instance.DefaultTimeScale;
+        UnityEngine.Time.fixedDeltaTime = Indestructible<Settings>.Instance.DefaultFixedDeltaTime;
+        InGameMenu.Instance.ShowGameOverScreen();
+      }
+  }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class Wall : InGameObject
+{
+	private void OnTriggerEnter(Collider other) 
+	{
+	}
+}
