@@ -72,7 +72,7 @@ public class Settings : Indestructible<Settings> {
 		set {
 			PlayerPrefs.SetFloat( CalibrationValueKey, value * -1f );
 			PlayerPrefs.Save();
-			_calibrationValue = value;
+			_calibrationValue = value * -1f;
 		}
 	}
 
