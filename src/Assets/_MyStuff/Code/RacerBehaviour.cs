@@ -381,6 +381,7 @@ public class RacerBehaviour : Singleton<RacerBehaviour>
 
 	public void TriggerShockwave () {
 		shockwave.Fire();
+		Indestructible<AudioManager>.Instance.PlaySFX(SFX.ShockwaveEffect);
 		leftPowerupButton.Hide();
 		rightPowerupButton.Hide();
 		fullScreenFlash.Play();
