@@ -18,7 +18,7 @@ public class UserPurchases
     public int Badges = 0;
     public float MaxHealthValue = 0;
     public int MaxTravelledDistance = 0;
-    public String PlayerName = "";
+    public String PlayerName;
     
     public int ActiveRacer = 1;
 
