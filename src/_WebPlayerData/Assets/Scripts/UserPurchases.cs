@@ -129,6 +129,8 @@ public class UserPurchases
 			Values.Badges = 0;
 			Values.ShieldLeftInSeconds = 24;
 			Values.SlowMotionLeftInSeconds = 18;
+			Values.MaxHealthValue = 100;
+			Values.BoostMoneyMultiplier = 2;
 			Values.SetColorAvailable(0, true);
 			Values.SetColorAvailable(1, true);
 			Values.SetColorAvailable(2, true);
