@@ -151,6 +151,8 @@ public class SelectVehicleScreen : MenuScreen {
 	}
 	public override void Show()
 	{
+		base.Show();
+		
 		RacerModels[currentRacer].renderer.enabled	= true;
 		
 		if(QuerySelectedRacerAvailable())
@@ -163,9 +165,6 @@ public class SelectVehicleScreen : MenuScreen {
 			currentRacerLocked = true;
 			SetLockedColors();
 		}
-		
-		
-		base.Show();
 	}
 	
 	private void OnGUI()
