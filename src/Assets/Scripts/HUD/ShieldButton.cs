@@ -1,7 +1,7 @@
 using UnityEngine;
 
 public class ShieldButton : ValueButton {
-  public float ShieldDuration = 4.0f;
+  public static float ShieldDuration = 4.0f;
 
   public static ShieldButton Instance;
 

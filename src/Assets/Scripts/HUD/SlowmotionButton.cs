@@ -5,7 +5,7 @@ using UnityEngine;
  * */ 
 
 public class SlowmotionButton : ValueButton {
-  public float SlowmotionDuration = 3.0f;
+  public static float SlowmotionDuration = 3.0f;
 
   public static SlowmotionButton Instance;
 

@@ -200,12 +200,12 @@ public class ShopScreen : MenuScreen
                 break;
             case ShopItem.ChargeShield:
                 {
-                    UserPurchases.Values.ShieldLeftInSeconds += ShieldButton.Instance.ShieldDuration;
+                    UserPurchases.Values.ShieldLeftInSeconds += ShieldButton.ShieldDuration;
                 }
                 break;
             case ShopItem.ChargeSlowmotion:
                 {
-                    UserPurchases.Values.SlowMotionLeftInSeconds += SlowmotionButton.Instance.SlowmotionDuration;
+                    UserPurchases.Values.SlowMotionLeftInSeconds += SlowmotionButton.SlowmotionDuration;
                 }
                 break;
             case ShopItem.IncreaseBoostCoinBonus:
