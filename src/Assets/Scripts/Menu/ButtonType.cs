@@ -24,6 +24,7 @@ public enum ButtonType
 	Color,
 	Shop,
 	GetCredits,
+	ShowOffers,
 	Garage,
 	Pause,
 	Resume,

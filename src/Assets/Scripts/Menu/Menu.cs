@@ -272,6 +272,10 @@ public class Menu : MonoBehaviour {
 					ShowScreen(ScreenType.GetCreditsScreen);
 					break;
 				
+				case ButtonType.ShowOffers:
+					Indestructible<TapjoyCurrencyManager>.Instance.ShowOffers();
+					break;
+				
 				case ButtonType.Garage:
 					ShowScreen(ScreenType.Garage);
 					break;
