@@ -1,0 +1,191 @@
+// The host's part of the Unity player: loads the menu scene, plays frames of 1/60 s on typed
+// commands and prints what the screen shows. Program reads the commands from standard input; the
+// tests play through the same class.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+
+public class Host
+{
+	class FrameInput
+	{
+		public readonly List<Touch> touches = new List<Touch>();
+		public bool mouseDown;
+		public Vector3 mousePosition;
+		public readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
+		public string typed = "";
+	}
+
+	readonly List<FrameInput> upcoming = new List<FrameInput>();
+
+	public Host(string dataFolder)
+	{
+		Engine.Reset();
+		Directory.CreateDirectory(dataFolder);
+		Application.persistentDataPath = dataFolder;
+		Input.acceleration = Vector3.zero;
+		UserPurchases.Load();
+		Scenes.Register();
+		Application.LoadLevel("MenuScene");
+	}
+
+	// Runs one command line and returns what it prints.
+	public string Run(string line)
+	{
+		string[] words = line.Split('#')[0].Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0)
+			return "";
+		switch (words[0]) {
+			case "frames":
+				Frames(int.Parse(words[1]));
+				return "";
+			case "tap":
+				Tap(new Vector2(Number(words[1]), Number(words[2])));
+				return "";
+			case "swipe":
+				Swipe(new Vector2(Number(words[1]), Number(words[2])), Number(words[3]));
+				return "";
+			case "press":
+				return Press(Enum.Parse<ButtonType>(words[1]));
+			case "key":
+				Key(Enum.Parse<KeyCode>(words[1], true), words.Length > 2 ? int.Parse(words[2]) : 1);
+				return "";
+			case "tilt":
+				Input.acceleration = new Vector3(Number(words[1]), 0, 0);
+				return "";
+			case "type":
+				Slot(0).typed += line.Substring(line.IndexOf("type") + 5).Replace("\\n", "\n").Replace("\\b", "\b");
+				return "";
+			case "hit":
+				return Hit(words[1], words[2]);
+			case "screen":
+				return Screen();
+			default:
+				return "unknown command: " + line + "\n";
+		}
+	}
+
+	static float Number(string word) => float.Parse(word, CultureInfo.InvariantCulture);
+
+	FrameInput Slot(int index)
+	{
+		while (upcoming.Count <= index)
+			upcoming.Add(new FrameInput());
+		return upcoming[index];
+	}
+
+	public void Frames(int count)
+	{
+		for (int i = 0; i < count && !Engine.QuitRequested; i++) {
+			FrameInput input = Slot(0);
+			upcoming.RemoveAt(0);
+			Input.touches = input.touches.ToArray();
+			Input.mouseButtonDown = input.mouseDown;
+			if (input.mouseDown)
+				Input.mousePosition = input.mousePosition;
+			Input.keysHeld = input.held;
+			Input.keysDown = input.down;
+			Input.inputString = input.typed;
+			Engine.Frame();
+		}
+	}
+
+	// A finger touches on the next free frame, moving by the given steps, and lifts on the frame after;
+	// as on a phone under Unity, the touch counts as a mouse press too.
+	void Touch(Vector2 position, params Vector2[] moves)
+	{
+		int first = 0;
+		while (Enumerable.Range(first, moves.Length + 2).Any(i => Slot(i).touches.Count > 0))
+			first++;
+		Slot(first).touches.Add(new Touch { position = position, phase = TouchPhase.Began });
+		Slot(first).mouseDown = true;
+		Slot(first).mousePosition = position;
+		for (int i = 0; i < moves.Length; i++) {
+			position += moves[i];
+			Slot(first + 1 + i).touches.Add(new Touch { position = position, deltaPosition = moves[i], phase = TouchPhase.Moved });
+		}
+		Slot(first + 1 + moves.Length).touches.Add(new Touch { position = position, phase = TouchPhase.Ended });
+	}
+
+	void Tap(Vector2 position) { Touch(position); }
+
+	void Swipe(Vector2 position, float up) { Touch(position, new Vector2(0, up)); }
+
+	void Key(KeyCode key, int frames)
+	{
+		Slot(0).down.Add(key);
+		for (int i = 0; i < frames; i++)
+			Slot(i).held.Add(key);
+	}
+
+	string Hit(string a, string b)
+	{
+		GameObject first = GameObject.Find(a), second = GameObject.Find(b);
+		if (!first || !second)
+			return "no active object named " + (first ? b : a) + "\n";
+		return Engine.Touch(first, second) ? "" : a + " and " + b + " did not touch: a collider is off\n";
+	}
+
+	// The shown buttons of the menu's active screen.
+	static IEnumerable<AnimatedButton> ShownButtons()
+	{
+		if (!Menu.Instance)
+			return new AnimatedButton[0];
+		return Menu.Instance.GetComponentsInChildren<MenuScreen>()
+			.Where(s => s.Type == Menu.Instance.ActiveScreenType)
+			.SelectMany(s => s.GetComponentsInChildren<AnimatedButton>())
+			.Where(b => b.visible);
+	}
+
+	// Where a button stands once it has flown in.
+	static Vector2 Centre(AnimatedButton button)
+	{
+		Vector3 shift = button.Destination + new Vector3(0.5f, 0.5f, 0.5f) - button.transform.position;
+		Vector2 centre = button.guiTexture.GetScreenRect().center;
+		return new Vector2(centre.x + shift.x * UnityEngine.Screen.width, centre.y + shift.y * UnityEngine.Screen.height);
+	}
+
+	string Press(ButtonType action)
+	{
+		AnimatedButton button = ShownButtons().FirstOrDefault(b => b.Action == action);
+		if (!button)
+			return "no shown button " + action + "\n";
+		Tap(Centre(button));
+		return "";
+	}
+
+	static string Pixels(Vector2 p) => Mathf.RoundToInt(p.x) + " " + Mathf.RoundToInt(p.y);
+
+	static string Quote(string text) => "\"" + (text ?? "").Replace("\n", "\\n") + "\"";
+
+	// What the screen shows; GUI rects count y from the top, "tap" gives the point to tap.
+	public string Screen()
+	{
+		int height = UnityEngine.Screen.height;
+		StringBuilder s = new StringBuilder("scene " + Application.loadedLevelName);
+		if (Menu.Instance)
+			s.Append(", screen " + Menu.Instance.ActiveScreenType);
+		s.AppendLine();
+		foreach (var e in GUI.Drawn) {
+			Rect r = e.rect;
+			s.AppendLine(e.kind + " " + Quote(e.text) + " at " + Mathf.RoundToInt(r.x) + "," + Mathf.RoundToInt(r.y) + " size "
+				+ Mathf.RoundToInt(r.width) + "x" + Mathf.RoundToInt(r.height) + ", tap " + Pixels(new Vector2(r.center.x, height - r.center.y)));
+		}
+		foreach (AnimatedButton b in ShownButtons()) {
+			bool moving = b.transform.position != b.Destination + new Vector3(0.5f, 0.5f, 0.5f);
+			s.AppendLine("button " + b.Action + " " + b.name + " " + Quote(b.Text) + ", tap " + Pixels(Centre(b)) + (moving ? " (flying in)" : ""));
+		}
+		foreach (GUIText t in UnityEngine.Object.FindObjectsOfType(typeof(GUIText)).Cast<GUIText>()) {
+			bool buttonLabel = t.transform.parent && t.transform.parent.GetComponent<AnimatedButton>();
+			if (t.enabled && !string.IsNullOrEmpty(t.text) && t.color.a > 0 && !buttonLabel) {
+				Vector3 p = t.transform.position;
+				s.AppendLine("text " + Quote(t.text) + " at " + Pixels(new Vector2(p.x * UnityEngine.Screen.width, p.y * height)));
+			}
+		}
+		return s.ToString();
+	}
+}
