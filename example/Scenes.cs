@@ -74,6 +74,16 @@ public static class Scenes
 		return button;
 	}
 
+	// A screen of buttons in a column, and Back when it has one.
+	static void Column(Menu menu, ScreenType type, bool back, params ButtonType[] actions)
+	{
+		MenuScreen screen = AddScreen<MenuScreen>(menu, type.ToString(), type);
+		for (int i = 0; i < actions.Length; i++)
+			Button(screen, actions[i].ToString(), actions[i], 0, 0.22f - i * 0.14f);
+		if (back)
+			Back(screen);
+	}
+
 	static AnimatedButton Back(MenuScreen screen, ButtonType action = ButtonType.Back)
 	{
 		return Button(screen, action.ToString(), action, -0.38f, -0.4f, null, 160);
@@ -105,30 +115,11 @@ public static class Scenes
 		Menu menu = Make<Menu>("Menu");
 		menu.PopUpTexture = new Texture2D();
 
-		MenuScreen main = AddScreen<MenuScreen>(menu, "Main", ScreenType.Main);
-		Button(main, "Play", ButtonType.Play, 0, 0.15f);
-		Button(main, "Settings", ButtonType.Settings, 0, 0);
-		Button(main, "Highscore", ButtonType.Highscore, 0, -0.15f);
-
-		MenuScreen settings = AddScreen<MenuScreen>(menu, "Settings", ScreenType.Settings);
-		Button(settings, "Audio", ButtonType.Audio, 0, 0.22f);
-		Button(settings, "Controls", ButtonType.Controls, 0, 0.08f);
-		Button(settings, "ChangeName", ButtonType.ChangeName, 0, -0.06f, "Change Name");
-		Back(settings);
-
-		MenuScreen audio = AddScreen<MenuScreen>(menu, "Audio", ScreenType.Audio);
-		Button(audio, "BGMToggle", ButtonType.BGMToggle, 0, 0.1f);
-		Button(audio, "SFXToggle", ButtonType.SFXToggle, 0, -0.05f);
-		Back(audio);
-
-		MenuScreen controls = AddScreen<MenuScreen>(menu, "Controls", ScreenType.Controls);
-		Button(controls, "TiltToggle", ButtonType.TiltToggle, 0, 0.1f);
-		Button(controls, "CalibrateSettings", ButtonType.CalibrateSettings, 0, -0.05f, "Calibrate");
-		Back(controls);
-
-		MenuScreen calibration = AddScreen<MenuScreen>(menu, "CalibrationScreen", ScreenType.CalibrationScreen);
-		Button(calibration, "Calibrate", ButtonType.Calibrate, 0, 0);
-		Back(calibration);
+		Column(menu, ScreenType.Main, false, ButtonType.Play, ButtonType.Settings, ButtonType.Highscore);
+		Column(menu, ScreenType.Settings, true, ButtonType.Audio, ButtonType.Controls, ButtonType.ChangeName);
+		Column(menu, ScreenType.Audio, true, ButtonType.BGMToggle, ButtonType.SFXToggle);
+		Column(menu, ScreenType.Controls, true, ButtonType.TiltToggle, ButtonType.CalibrateSettings);
+		Column(menu, ScreenType.CalibrationScreen, true, ButtonType.Calibrate);
 
 		NameChangeScreen names = AddScreen<NameChangeScreen>(menu, "ChangeNameScreen", ScreenType.ChangeNameScreen);
 		names.NameChangeTextFieldStyle = new GUIStyle();
@@ -316,26 +307,10 @@ public static class Scenes
 		Button(inGame.transform, "Pause", ButtonType.Pause, -0.42f, 0.42f, null, 120);
 		inGame.AddComponent<MenuScreen>().Type = ScreenType.InGame;
 
-		MenuScreen pause = AddScreen<MenuScreen>(menu, "InGamePause", ScreenType.InGamePause);
-		Button(pause, "Resume", ButtonType.Resume, 0, 0.2f);
-		Button(pause, "InGameSettings", ButtonType.InGameSettings, 0, 0.05f, "Settings");
-		Button(pause, "Restart", ButtonType.Restart, 0, -0.1f);
-		Button(pause, "BackToMain", ButtonType.BackToMain, 0, -0.25f, "Main Menu");
-
-		MenuScreen settings = AddScreen<MenuScreen>(menu, "InGameSettings", ScreenType.InGameSettings);
-		Button(settings, "InGameAudio", ButtonType.InGameAudio, 0, 0.1f, "Audio");
-		Button(settings, "InGameControls", ButtonType.InGameControls, 0, -0.05f, "Controls");
-		Back(settings);
-
-		MenuScreen audio = AddScreen<MenuScreen>(menu, "InGameAudio", ScreenType.InGameAudio);
-		Button(audio, "BGMToggle", ButtonType.BGMToggle, 0, 0.1f);
-		Button(audio, "SFXToggle", ButtonType.SFXToggle, 0, -0.05f);
-		Back(audio);
-
-		MenuScreen controls = AddScreen<MenuScreen>(menu, "InGameControls", ScreenType.InGameControls);
-		Button(controls, "TiltToggle", ButtonType.TiltToggle, 0, 0.1f);
-		Button(controls, "Calibrate", ButtonType.Calibrate, 0, -0.05f);
-		Back(controls);
+		Column(menu, ScreenType.InGamePause, false, ButtonType.Resume, ButtonType.InGameSettings, ButtonType.Restart, ButtonType.BackToMain);
+		Column(menu, ScreenType.InGameSettings, true, ButtonType.InGameAudio, ButtonType.InGameControls);
+		Column(menu, ScreenType.InGameAudio, true, ButtonType.BGMToggle, ButtonType.SFXToggle);
+		Column(menu, ScreenType.InGameControls, true, ButtonType.TiltToggle, ButtonType.Calibrate);
 
 		GameOverScreen over = AddScreen<GameOverScreen>(menu, "GameOver", ScreenType.GameOver);
 		over.gameOverLabel = Make<GUIText>("GameOverLabel", over, new Vector3(0.5f, 0.9f, 0));

@@ -15,7 +15,7 @@ public class MenuTests
 		using (Game game = new Game()) {
 			string screen = game.Screen;
 			Assert.Contains("scene MenuScene, screen Main", screen);
-			Assert.Contains("button Play Play \"Play\", tap 400 312", screen);
+			Assert.Contains("button Play Play \"Play\", tap 400 346", screen);
 			Assert.Contains("button Highscore", screen);
 			string purchases = Purchases(game);
 			Assert.Contains("<ActiveRacer>2</ActiveRacer>", purchases);
