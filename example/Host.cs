@@ -44,10 +44,10 @@ public class Host
 				Frames(int.Parse(words[1]));
 				return "";
 			case "tap":
-				Tap(new Vector2(Number(words[1]), Number(words[2])));
+				Touch(new Vector2(Number(words[1]), Number(words[2])));
 				return "";
 			case "swipe":
-				Swipe(new Vector2(Number(words[1]), Number(words[2])), Number(words[3]));
+				Touch(new Vector2(Number(words[1]), Number(words[2])), new Vector2(0, Number(words[3])));
 				return "";
 			case "press":
 				return Press(Enum.Parse<ButtonType>(words[1]));
@@ -78,7 +78,7 @@ public class Host
 		return upcoming[index];
 	}
 
-	public void Frames(int count)
+	void Frames(int count)
 	{
 		for (int i = 0; i < count && !Engine.QuitRequested; i++) {
 			FrameInput input = Slot(0);
@@ -110,10 +110,6 @@ public class Host
 		}
 		Slot(first + 1 + moves.Length).touches.Add(new Touch { position = position, phase = TouchPhase.Ended });
 	}
-
-	void Tap(Vector2 position) { Touch(position); }
-
-	void Swipe(Vector2 position, float up) { Touch(position, new Vector2(0, up)); }
 
 	void Key(KeyCode key, int frames)
 	{
@@ -154,7 +150,7 @@ public class Host
 		AnimatedButton button = ShownButtons().FirstOrDefault(b => b.Action == action);
 		if (!button)
 			return "no shown button " + action + "\n";
-		Tap(Centre(button));
+		Touch(Centre(button));
 		return "";
 	}
 
@@ -163,7 +159,7 @@ public class Host
 	static string Quote(string text) => "\"" + (text ?? "").Replace("\n", "\\n") + "\"";
 
 	// What the screen shows; GUI rects count y from the top, "tap" gives the point to tap.
-	public string Screen()
+	string Screen()
 	{
 		int height = UnityEngine.Screen.height;
 		StringBuilder s = new StringBuilder("scene " + Application.loadedLevelName);
