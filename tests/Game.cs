@@ -40,7 +40,7 @@ public sealed class Game : IDisposable
 	public static bool Playing(string clip) =>
 		Find<AudioManager>().GetComponentsInChildren<AudioSource>().Any(s => s.isPlaying && s.clip.name == clip);
 
-	// From the main menu into the game scene, on the first racer that needs no badges.
+	// From the main menu into the game scene, on the first racer the badges unlock.
 	public void Race()
 	{
 		Press("Play");
