@@ -130,7 +130,7 @@ public static class Scenes
 
 		SelectVehicleScreen vehicles = AddScreen<SelectVehicleScreen>(menu, "VehicleSelection", ScreenType.VehicleSelection);
 		vehicles.RacerModels = RacerModels(vehicles);
-		vehicles.RacerUnlockBadgesRequired = new[] { 0, 200, 400 };
+		vehicles.RacerUnlockBadgesRequired = new[] { 200, 400, 0 };
 		vehicles.lockedLabel = Make<GUIText>("LockedLabel", vehicles, new Vector3(0.5f, 0.8f, 0));
 		Button(vehicles, "PreviousVehicle", ButtonType.PreviousVehicle, -0.4f, 0.1f, "<", 80);
 		Button(vehicles, "NextVehicle", ButtonType.NextVehicle, 0.4f, 0.1f, ">", 80);

@@ -40,12 +40,10 @@ public sealed class Game : IDisposable
 	public static bool Playing(string clip) =>
 		Find<AudioManager>().GetComponentsInChildren<AudioSource>().Any(s => s.isPlaying && s.clip.name == clip);
 
-	// From the main menu into the game scene, on the first racer the badges unlock.
+	// From the main menu into the game scene, on the racer a first start gives.
 	public void Race()
 	{
 		Press("Play");
-		while (!SelectVehicleScreen.QuerySelectedRacerAvailable())
-			Press("NextVehicle", 40);
 		Press("BeginRace", 15);
 		Play("tap 400 240", "frames 5");
 		Assert.Equal("TestScene", Application.loadedLevelName);

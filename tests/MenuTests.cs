@@ -138,16 +138,14 @@ public class MenuTests
 	{
 		using (Game game = new Game()) {
 			game.Press("Play");
+			Assert.Contains("button SelectFirstColor", game.Screen);
+			game.Press("NextVehicle", 60);
 			string screen = game.Screen;
-			Assert.Contains("box \"0 / 400\"", screen);
+			Assert.Contains("box \"0 / 200\"", screen);
 			Assert.DoesNotContain("SelectFirstColor", screen);
+			Assert.Contains("<ActiveRacer>0</ActiveRacer>", Purchases(game));
 			game.Press("BeginRace");
 			Assert.False(Application.isLoadingLevel);
-			game.Press("NextVehicle", 60);
-			screen = game.Screen;
-			Assert.DoesNotContain("0 / 400", screen);
-			Assert.Contains("button SelectFirstColor", screen);
-			Assert.Contains("<ActiveRacer>0</ActiveRacer>", Purchases(game));
 		}
 	}
 
@@ -157,11 +155,10 @@ public class MenuTests
 		using (Game game = new Game()) {
 			UserPurchases.Values.PlayerMoney = 600;
 			game.Press("Play");
-			game.Press("NextVehicle", 60);
 			game.Press("SelectSecondColor", 120);
 			game.Play("tap 160 48", "frames 90");
 			Assert.Equal(ScreenType.VehicleSelection, game.Shown);
-			Color painted = UserPurchases.GetColorForRacer(0, 1);
+			Color painted = UserPurchases.GetColorForRacer(2, 1);
 			Assert.Equal(ColorScreen.Instance.Colors[6].g, painted.g);
 			game.Press("Garage");
 			Assert.Equal(painted.g, Game.Find<GarageScreen>().secondColorButton.guiTexture.color.g);
@@ -181,7 +178,6 @@ public class MenuTests
 	{
 		using (Game game = new Game()) {
 			game.Press("Play");
-			game.Press("NextVehicle", 60);
 			game.Press("SelectFirstColor", 120);
 			game.Play("tap 448 48", "frames 3", "tap 341 193", "frames 3");
 			Assert.DoesNotContain("Unlock color", game.Screen);
@@ -229,7 +225,6 @@ public class MenuTests
 	{
 		using (Game game = new Game()) {
 			game.Press("Play");
-			game.Press("NextVehicle", 60);
 			game.Press("SelectFirstColor", 120);
 			game.Play("tap 448 48", "frames 3", "tap 459 193", "frames 3", "tap 573 311", "frames 3");
 			Assert.DoesNotContain("Not enough money", game.Screen);
@@ -253,7 +248,6 @@ public class MenuTests
 	{
 		using (Game game = new Game()) {
 			game.Press("Play");
-			game.Press("NextVehicle", 40);
 			game.Play("press BeginRace", "frames 2");
 			string loading = game.Screen;
 			Assert.DoesNotContain("Tap to continue!", loading);
