@@ -64,6 +64,22 @@ public class HighscoreTests
 	}
 
 	[Fact]
+	public void ANameThatIsNoXmlNameIsKeptOnceAndSentAsTyped()
+	{
+		using (new Server())
+		using (Game game = new Game()) {
+			UserPurchases.Values.PlayerName = "Ace Pilot";
+			GameOver(game, 60);
+			Assert.Contains("button Restart TryAgain", game.Screen);
+			int accomplished = Enumerable.Range(0, 3).Count(MissionTracker.Singleton.GetAccomplishedStateOfMission);
+			Assert.Equal(200 * accomplished, UserPurchases.Values.Badges);
+			string kept = Buffer(game).Split("<Ace_x0020_Pilot Submitted=\"true\">")[1].Split('<')[0];
+			Assert.Contains("<username>Ace Pilot</username><score>" + kept + "</score>",
+				Server.Get("GetRankRange.php?From=0&To=1&Track=DevelopmentTrack"));
+		}
+	}
+
+	[Fact]
 	public void AScoreThatCouldNotBeSentIsSentWithTheNextOnceTheServerAnswers()
 	{
 		using (Game game = new Game()) {

@@ -131,9 +131,9 @@ namespace AssemblyCSharp{
 				trackNode = doc.CreateElement (track);
 				highscoreFile.AppendChild (trackNode);
 			}
-			XmlNode user = doc.SelectSingleNode ("Highscores/" + track + "/" + username);
+			XmlNode user = doc.SelectSingleNode ("Highscores/" + track + "/" + XmlConvert.EncodeLocalName(username));
 			if (user == null) {
-				user = doc.CreateElement (username);
+				user = doc.CreateElement (XmlConvert.EncodeLocalName(username));
 				user.InnerText=score.ToString();
 				XmlAttribute submittedAttribute = doc.CreateAttribute("Submitted");
 				submittedAttribute.Value="false";
@@ -172,7 +172,7 @@ namespace AssemblyCSharp{
 				foreach (XmlNode track in highscoreFile.ChildNodes) {
 					foreach (XmlNode user in track.ChildNodes) {
 						if(user.Attributes[0].Value == "false"){
-							string URL = string.Format (HighscoreServer + SubmitScript, WWW.EscapeURL(user.Name), WWW.EscapeURL(user.InnerText), WWW.EscapeURL(ID ?? ""), WWW.EscapeURL(track.Name) );
+							string URL = string.Format (HighscoreServer + SubmitScript, WWW.EscapeURL(XmlConvert.DecodeName(user.Name)), WWW.EscapeURL(user.InnerText), WWW.EscapeURL(ID ?? ""), WWW.EscapeURL(track.Name) );
 							WWW WebDocument = new WWW (URL);
 							yield return WebDocument;
 							if (string.IsNullOrEmpty(WebDocument.error) && !string.IsNullOrEmpty(WebDocument.text) && WebDocument.text.Contains("ACK")){
