@@ -158,6 +158,33 @@ public class Host
 
 	static string Quote(string text) => "\"" + (text ?? "").Replace("\n", "\\n") + "\"";
 
+	static string Decimals(float value, string format) => value.ToString(format, CultureInfo.InvariantCulture);
+
+	// What the game draws through materials and GL rather than GUI: the racer's place round the tube,
+	// what protects or speeds it, and the HUD's charges.
+	static void Race(StringBuilder s)
+	{
+		RacerBehaviour racer = (RacerBehaviour)UnityEngine.Object.FindObjectOfType(typeof(RacerBehaviour));
+		if (!racer)
+			return;
+		Vector2 p = racer.transform.position;
+		s.AppendLine("racer at " + (int)Math.Round(Math.Atan2(p.x, -p.y) * Mathf.Rad2Deg + 360) % 360 + "° round the tube, "
+			+ Decimals(p.magnitude, "0.0") + " m from its axis" + (racer.ShieldTimeLeft > 0 ? ", shield" : "")
+			+ (racer.BoostTimeLeft > 0 ? ", boost" : "") + (Time.timeScale < 1 ? ", slow motion" : ""));
+		foreach (ValueButton b in UnityEngine.Object.FindObjectsOfType(typeof(ValueButton)).Cast<ValueButton>())
+			s.AppendLine("hud " + b.GetType().Name + " " + Mathf.RoundToInt(b.Value) + " s"
+				+ (b.renderer.material.GetFloat("_Cooldown") > 0 ? ", cooling down" : ""));
+		if (racer.leftPowerupButton.visible)
+			s.AppendLine("hud power-up buttons");
+	}
+
+	static string Looks(GUITexture t)
+	{
+		Color c = t.color;
+		string texture = t.texture && t.texture.name != "Textures/Menu/Button" ? ", texture " + Path.GetFileName(t.texture.name) : "";
+		return ", colour " + Decimals(c.r, "0.00") + " " + Decimals(c.g, "0.00") + " " + Decimals(c.b, "0.00") + texture;
+	}
+
 	// What the screen shows; GUI rects count y from the top, "tap" gives the point to tap.
 	string Screen()
 	{
@@ -171,9 +198,11 @@ public class Host
 			s.AppendLine(e.kind + " " + Quote(e.text) + " at " + Mathf.RoundToInt(r.x) + "," + Mathf.RoundToInt(r.y) + " size "
 				+ Mathf.RoundToInt(r.width) + "x" + Mathf.RoundToInt(r.height) + ", tap " + Pixels(new Vector2(r.center.x, height - r.center.y)));
 		}
+		Race(s);
 		foreach (AnimatedButton b in ShownButtons()) {
 			bool moving = b.transform.position != b.Destination + new Vector3(0.5f, 0.5f, 0.5f);
-			s.AppendLine("button " + b.Action + " " + b.name + " " + Quote(b.Text) + ", tap " + Pixels(Centre(b)) + (moving ? " (flying in)" : ""));
+			s.AppendLine("button " + b.Action + " " + b.name + " " + Quote(b.Text) + ", tap " + Pixels(Centre(b)) + (moving ? " (flying in)" : "")
+				+ Looks(b.guiTexture));
 		}
 		foreach (GUIText t in UnityEngine.Object.FindObjectsOfType(typeof(GUIText)).Cast<GUIText>()) {
 			bool buttonLabel = t.transform.parent && t.transform.parent.GetComponent<AnimatedButton>();

@@ -26,6 +26,7 @@ namespace UnityEngine
 		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
 
 		public void SetFloat(string property, float value) { properties[property] = new Vector4(value, 0, 0, 0); }
+		public float GetFloat(string property) => GetVector(property).x;
 		public void SetColor(string property, Color value) { properties[property] = value; }
 		public Color GetColor(string property) => GetVector(property);
 		public void SetVector(string property, Vector4 value) { properties[property] = value; }
