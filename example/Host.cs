@@ -39,33 +39,39 @@ public class Host
 		string[] words = line.Split('#')[0].Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		if (words.Length == 0)
 			return "";
-		switch (words[0]) {
-			case "frames":
-				Frames(int.Parse(words[1]));
-				return "";
-			case "tap":
-				Touch(new Vector2(Number(words[1]), Number(words[2])));
-				return "";
-			case "swipe":
-				Touch(new Vector2(Number(words[1]), Number(words[2])), new Vector2(0, Number(words[3])));
-				return "";
-			case "press":
-				return Press(Enum.Parse<ButtonType>(words[1]));
-			case "key":
-				Key(Enum.Parse<KeyCode>(words[1], true), words.Length > 2 ? int.Parse(words[2]) : 1);
-				return "";
-			case "tilt":
-				Input.acceleration = new Vector3(Number(words[1]), 0, 0);
-				return "";
-			case "type":
-				Slot(0).typed += line.Substring(line.IndexOf("type") + 5).Replace("\\n", "\n").Replace("\\b", "\b");
-				return "";
-			case "hit":
-				return Hit(words[1], words[2]);
-			case "screen":
-				return Screen();
-			default:
-				return "unknown command: " + line + "\n";
+		try {
+			switch (words[0]) {
+				case "frames":
+					Frames(int.Parse(words[1]));
+					return "";
+				case "tap":
+					Touch(new Vector2(Number(words[1]), Number(words[2])));
+					return "";
+				case "swipe":
+					Touch(new Vector2(Number(words[1]), Number(words[2])), new Vector2(0, Number(words[3])));
+					return "";
+				case "press":
+					return Press(Enum.Parse<ButtonType>(words[1]));
+				case "key":
+					Key(Enum.Parse<KeyCode>(words[1], true), words.Length > 2 ? int.Parse(words[2]) : 1);
+					return "";
+				case "tilt":
+					Input.acceleration = new Vector3(Number(words[1]), 0, 0);
+					return "";
+				case "type":
+					string text = line.Split('#')[0];
+					Slot(0).typed += text.Substring(Math.Min(text.IndexOf("type") + 5, text.Length)).Replace("\\n", "\n").Replace("\\b", "\b");
+					return "";
+				case "hit":
+					return Hit(words[1], words[2]);
+				case "screen":
+					return Screen();
+				default:
+					return "unknown command: " + line + "\n";
+			}
+		}
+		catch (Exception e) when (e is FormatException || e is OverflowException || e is ArgumentException || e is IndexOutOfRangeException) {
+			return "bad command: " + line + "\n";
 		}
 	}
 

@@ -30,6 +30,8 @@ public class MenuTests
 	public void EachButtonOpensItsScreenAndBackGoesWhereBackSays()
 	{
 		using (Game game = new Game()) {
+			Assert.Equal("bad command: press Setings\n", game.Play("press Setings"));
+			Assert.Equal("bad command: frames\n", game.Play("frames"));
 			(string press, ScreenType shown)[] steps = {
 				("Settings", ScreenType.Settings), ("Audio", ScreenType.Audio), ("Back", ScreenType.Settings),
 				("Controls", ScreenType.Controls), ("CalibrateSettings", ScreenType.CalibrationScreen),
