@@ -39,11 +39,16 @@ public class MenuTests
 				("Back", ScreenType.Settings), ("Back", ScreenType.Main), ("Highscore", ScreenType.Highscore),
 				("Back", ScreenType.Main), ("Play", ScreenType.VehicleSelection), ("Garage", ScreenType.Garage),
 				("Back", ScreenType.VehicleSelection), ("Shop", ScreenType.Shop), ("Back", ScreenType.VehicleSelection),
-				("Shop", ScreenType.Shop), ("GetCredits", ScreenType.GetCreditsScreen), ("BackToMain", ScreenType.Main) };
+				("Shop", ScreenType.Shop), ("GetCredits", ScreenType.GetCreditsScreen) };
 			foreach (var step in steps) {
 				game.Press(step.press);
 				Assert.Equal(step.shown, game.Shown);
 			}
+			game.Play("key Escape", "frames 90");
+			Assert.Equal(ScreenType.Shop, game.Shown);
+			game.Press("GetCredits");
+			game.Press("BackToMain");
+			Assert.Equal(ScreenType.Main, game.Shown);
 			game.Press("Settings");
 			game.Play("key Escape", "frames 90");
 			Assert.Equal(ScreenType.Main, game.Shown);
@@ -258,6 +263,7 @@ public class MenuTests
 			Assert.All(missions, m => Assert.Contains("box \"" + m + "\"", loading));
 			game.Play("frames 10");
 			Assert.Contains("box \"Tap to continue!\"", game.Screen);
+			Assert.Contains("box \"Bonus objectives:\" at 160,0 ", game.Screen);
 			Assert.Equal("MenuScene", Application.loadedLevelName);
 			game.Play("tap 400 240", "frames 2");
 			Assert.Equal("TestScene", Application.loadedLevelName);

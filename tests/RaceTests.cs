@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -32,6 +33,9 @@ public class RaceTests
 			Assert.True(DistanceLabel.Instance.GetDistance() > 300 + distance);
 			Assert.True(GameObject.Find("C.Section") || GameObject.Find("D.Section"));
 			Assert.NotEqual(paint.g, track.GetColor("_Color1").g);
+			// The speed dial's circle closes: its last slice ends where the first begins.
+			Vector3[] dial = (Vector3[])typeof(ValueIcon).GetField("circleVertices", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(CountDown.Instance);
+			Assert.True((dial[dial.Length - 1] - dial[1]).magnitude < 1e-4f);
 		}
 	}
 

@@ -50,7 +50,7 @@ public class ValueCircle : MonoBehaviour {
     float angle = 0.0f;
     float oldAngle = 0.0f;
     int v = 0;
-    while (angle < twoPI - twoPI / numberOfTriangles) {
+    while (angle < twoPI - twoPI / numberOfTriangles / 2) {
       circleWithHoleVertices[v++] = lineStart + holeRadius *   new Vector3(hCircleFunction(angle), vCircleFunction(angle) * aspect, 0.0f);
       circleWithHoleVertices[v++] = lineStart + circleRadius * new Vector3(hCircleFunction(angle), vCircleFunction(angle) * aspect, 0.0f);
       oldAngle = angle;

@@ -326,7 +326,7 @@ public class Menu : MonoBehaviour {
 					break;
 				
 				case ScreenType.GetCreditsScreen:
-					ShowScreen(ScreenType.GetCreditsScreen);
+					ShowScreen(ScreenType.Shop);
 					break;
 				
 				case ScreenType.VehicleSelection:

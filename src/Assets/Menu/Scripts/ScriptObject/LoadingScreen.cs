@@ -154,7 +154,7 @@ public class LoadingScreen : MonoBehaviour {
 		labelColor.a = 1.2f + Mathf.Sin(Time.timeSinceLevelLoad * 4);
 		Indestructible<Globals>.Instance.ShopDialogCaption.normal.textColor = labelColor;
 		
-		objectiveRect.y -= screenSize.y * 0.9f;
+		objectiveRect.y -= screenSize.y * 0.5f;
 		GUI.Box(objectiveRect, "Bonus objectives:", Indestructible<Globals>.Instance.BonusCaptionLabel);
 	}
 	// Update is called once per frame

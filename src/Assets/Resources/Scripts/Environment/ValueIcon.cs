@@ -83,7 +83,7 @@ public class ValueIcon : MonoBehaviour {
             }
             UpdateGeometry();
             if (currentValue >= maxValue) {
-                maxValueReached = false;
+                maxValueReached = true;
             } else {
                 maxValueReached = false;
             }
@@ -154,7 +154,7 @@ public class ValueIcon : MonoBehaviour {
 
         int currentVertex = 0;
 
-        while (currentAngle < (twoPI - twoPI / numberOfTriangles))
+        while (currentAngle < (twoPI - twoPI / numberOfTriangles / 2))
         {
             if (currentAngle < fillValue - (twoPI / numberOfTriangles))
             {
@@ -209,7 +209,7 @@ public class ValueIcon : MonoBehaviour {
 
         int currentIndex = 0;
 
-        while (currentAngle < twoPI - twoPI / numberOfTriangles)
+        while (currentAngle < twoPI - twoPI / numberOfTriangles / 2)
         {
             // Calculate triangles.
             // Triangle 1 
@@ -235,7 +235,7 @@ public class ValueIcon : MonoBehaviour {
         int currentIndex = 0;
         float currentAngle = 0;
         float oldAngle = 0;
-        while (currentAngle < twoPI - twoPI / numberOfTriangles)
+        while (currentAngle < twoPI - twoPI / numberOfTriangles / 2)
         {
             circleVertices[currentIndex++] = lineStart;
             circleVertices[currentIndex++] = lineStart + circleRadius * new Vector3(hCircleFunction(currentAngle), vCircleFunction(currentAngle) * aspect, 0);
