@@ -63,18 +63,18 @@ public class MenuTests
 		using (Game game = new Game()) {
 			game.Press("Settings");
 			game.Press("Audio");
-			Assert.Contains("\"Music: Off\"", game.Screen);
+			Assert.Contains("\"Music: On\"", game.Screen);
 			game.Press("BGMToggle", 5);
 			game.Press("SFXToggle", 5);
-			Assert.Contains("\"Music: On\"", game.Screen);
-			Assert.Contains("\"Effects: On\"", game.Screen);
+			Assert.Contains("\"Music: Off\"", game.Screen);
+			Assert.Contains("\"Effects: Off\"", game.Screen);
 			game.Press("Back");
 			game.Press("Controls");
 			game.Press("TiltToggle", 5);
 			Assert.Contains("\"Controls: Tilt\"", game.Screen);
 			game.Restart();
 			Settings settings = Indestructible<Settings>.Instance;
-			Assert.True(settings.UseBGM && settings.UseSFX && settings.UseTiltControl);
+			Assert.True(!settings.UseBGM && !settings.UseSFX && settings.UseTiltControl);
 		}
 	}
 
@@ -83,22 +83,22 @@ public class MenuTests
 	{
 		using (Game game = new Game()) {
 			game.Play("press Play", "frames 1");
-			Assert.False(Game.Playing("ButtonSound"));
-			game.Play("frames 90");
-			game.Press("Back");
-			game.Race();
-			Assert.False(Game.Playing("EngineSound") || Game.Playing("FirstBackgroundSound") || Game.Playing("SecondBackgroundSound"));
-
-			Indestructible<Settings>.Instance.UseSFX = true;
-			Indestructible<Settings>.Instance.UseBGM = true;
-			game.Restart();
-			game.Play("press Play", "frames 1");
 			Assert.True(Game.Playing("ButtonSound"));
 			game.Play("frames 90");
 			game.Press("Back");
 			game.Race();
 			Assert.True(Game.Playing("EngineSound"));
 			Assert.True(Game.Playing("FirstBackgroundSound") || Game.Playing("SecondBackgroundSound"));
+
+			Indestructible<Settings>.Instance.UseSFX = false;
+			Indestructible<Settings>.Instance.UseBGM = false;
+			game.Restart();
+			game.Play("press Play", "frames 1");
+			Assert.False(Game.Playing("ButtonSound"));
+			game.Play("frames 90");
+			game.Press("Back");
+			game.Race();
+			Assert.False(Game.Playing("EngineSound") || Game.Playing("FirstBackgroundSound") || Game.Playing("SecondBackgroundSound"));
 		}
 	}
 

@@ -120,7 +120,6 @@ public class RaceTests
 			game.Hit("PowerUp");
 			Assert.True(Racer.leftPowerupButton.visible && Racer.rightPowerupButton.visible);
 			Assert.False(On("PowerUp"));
-			Indestructible<Settings>.Instance.UseSFX = true;
 			game.Play("key M 2", "frames 2");
 			Assert.True(Game.Find<Shockwave>().renderer.enabled);
 			Assert.True(Game.Playing("ShockwaveSound"));
@@ -184,7 +183,7 @@ public class RaceTests
 			game.Press("InGameSettings");
 			game.Press("InGameAudio");
 			game.Press("SFXToggle", 5);
-			Assert.Contains("\"Effects: On\"", game.Screen);
+			Assert.Contains("\"Effects: Off\"", game.Screen);
 			game.Press("Back");
 			game.Press("InGameControls");
 			game.Play("tilt 0.2");

@@ -23,8 +23,8 @@ public class Settings : Indestructible<Settings> {
 		}
 		
 		_tiltControl = intToBool( PlayerPrefs.GetInt( UseTiltControlKey ) );
-		_bgm = intToBool( PlayerPrefs.GetInt( UseBGMKey ) );
-		_sfx = intToBool( PlayerPrefs.GetInt( UseSFXKey ) );
+		_bgm = intToBool( PlayerPrefs.GetInt( UseBGMKey, 1 ) );
+		_sfx = intToBool( PlayerPrefs.GetInt( UseSFXKey, 1 ) );
 		_calibrationValue = PlayerPrefs.GetFloat( CalibrationValueKey );
 		
 		float boostLeft = UserPurchases.Values.BoostLeftInSeconds;
