@@ -32,6 +32,7 @@ namespace AssemblyCSharp{
 		static string RangeScript = "GetRankRange.php?From={0}&To={1}&Track={2}";
         string ID;
 		string XMLPath;
+		bool submitting;
 
 		void Awake()
 		{
@@ -165,6 +166,9 @@ namespace AssemblyCSharp{
         /// </summary>
         /// <returns></returns>
 		public IEnumerator SubmitScoresFromBuffer(){
+			while (submitting)
+				yield return null;
+			submitting = true;
 			if (File.Exists (XMLPath)) {
 				XmlDocument doc = new XmlDocument ();
 				doc.Load (XMLPath);
@@ -181,8 +185,17 @@ namespace AssemblyCSharp{
 						}
 					}
 				}
-				doc.Save (XMLPath);
+				// Scores buffered while these were sent stay: only the sent ones are marked in the file as it is now.
+				XmlDocument current = new XmlDocument ();
+				current.Load (XMLPath);
+				foreach (XmlNode user in doc.SelectNodes ("Highscores/*/*[@Submitted='true']")) {
+					XmlNode kept = current.SelectSingleNode ("Highscores/" + user.ParentNode.Name + "/" + user.Name);
+					if (kept.InnerText == user.InnerText)
+						kept.Attributes[0].Value = "true";
+				}
+				current.Save (XMLPath);
 			}
+			submitting = false;
 		}
        
 	}
