@@ -121,7 +121,7 @@ public class AnimatedButton : MonoBehaviour {
 				time -= Time.fixedDeltaTime * 1000;
 				return;
 			} else {
-				if(transform.position == originalPosition) {
+				if(transform.position == originalPosition && buttonColor.a == 0f) {
 					// fast out
 					return;
 				} else { 

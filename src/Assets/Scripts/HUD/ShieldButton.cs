@@ -22,7 +22,8 @@ public class ShieldButton : ValueButton {
   }
 
   protected override void onTouch() {
-    enableShield(ShieldDuration);
+    if (UserPurchases.Values.ShieldLeftInSeconds >= ShieldDuration)
+      enableShield(ShieldDuration);
   }
 
   void Update() {

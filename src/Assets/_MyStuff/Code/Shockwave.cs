@@ -13,7 +13,7 @@ public class Shockwave : MonoBehaviour {
 	private bool alive;
 
 	private Vector3 positionChange;
-	private Color shockwaveColor = Color.white;
+	private Color shockwaveColor = Color.green;
 
 	public void Fire () {
 		positionChange = transform.position;
@@ -41,7 +41,7 @@ public class Shockwave : MonoBehaviour {
 		transform.position = positionChange;
 
 		shockwaveColor.a = age / timeToLive;
-		renderer.material.color = Color.green;
+		renderer.material.color = shockwaveColor;
 	}
 
 	void OnTriggerEnter (Collider other)

@@ -183,6 +183,10 @@ public class InGameMenu : Menu {
 		
 			case ScreenType.InGame:
 				pause();
+				Indestructible<AudioManager>.Instance.SwitchEngineSound(false);
+				if(Indestructible<Settings>.Instance.UseBGM) {
+					Indestructible<AudioManager>.Instance.PauseBGM();
+				}
 				ShowScreen(ScreenType.InGamePause);
 				break;
 			
