@@ -36,7 +36,8 @@ public class Host
 	// Runs one command line and returns what it prints.
 	public string Run(string line)
 	{
-		string[] words = line.Split('#')[0].Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		string command = line.Split('#')[0];
+		string[] words = command.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		if (words.Length == 0)
 			return "";
 		try {
@@ -59,8 +60,7 @@ public class Host
 					Input.acceleration = new Vector3(Number(words[1]), 0, 0);
 					return "";
 				case "type":
-					string text = line.Split('#')[0];
-					Slot(0).typed += text.Substring(Math.Min(text.IndexOf("type") + 5, text.Length)).Replace("\\n", "\n").Replace("\\b", "\b");
+					Slot(0).typed += command.Substring(Math.Min(command.IndexOf("type") + 5, command.Length)).Replace("\\n", "\n").Replace("\\b", "\b");
 					return "";
 				case "hit":
 					return Hit(words[1], words[2]);
