@@ -88,7 +88,7 @@ public class CoinDisplay : MonoBehaviour
 		
 		if (Singleton<RacerBehaviour>.Instance.BoostTimeLeft > 0)
 		{
-			boostBonus = UserPurchases.Values.BoostMoneyMultiplier;
+			EnableBoostBonus();
 			MoneyMultiplierLabel.color = Vector4.Lerp(MoneyMultiplierLabel.color, Color.green, 10 * Time.deltaTime);
 		}
 		else
