@@ -13,6 +13,7 @@ public class AnimatedButton : MonoBehaviour {
 	private Vector3 	originalPosition;
 	
 	private float	 	time;
+	private float		lastUpdateTime;
 	private Rect     	hitBox;
 	private Color		buttonColor;
 	
@@ -30,6 +31,7 @@ public class AnimatedButton : MonoBehaviour {
 	protected void Start() {
 
         originalPosition = transform.position;
+		lastUpdateTime = Time.realtimeSinceStartup;
 		transform.localScale = new Vector3(
 			( (float)guiTexture.pixelInset.width / designerResolution.x) + transform.localScale.x - ((float)guiTexture.pixelInset.width / (float)Screen.width),
 			( (float)guiTexture.pixelInset.height / designerResolution.y) + transform.localScale.y - ((float)guiTexture.pixelInset.height / (float)Screen.height),
@@ -101,24 +103,27 @@ public class AnimatedButton : MonoBehaviour {
 	}
 	
 	protected void Update() {
+		// real time, so buttons fly in at any frame rate and while the game is paused
+		float deltaTime = Time.realtimeSinceStartup - lastUpdateTime;
+		lastUpdateTime = Time.realtimeSinceStartup;
 		if(visible) {
 			if(time > 0) {
-				time -= Time.fixedDeltaTime * 1000;
+				time -= deltaTime * 1000;
 				return;
 			} else {
 				toTarget = Destination + offset - transform.position;
 				if(toTarget.sqrMagnitude < distanceLimit) {
 					transform.position = Destination + offset;
 				} else {
-					transform.position +=  toTarget * Time.fixedDeltaTime * speedOfMovement 
+					transform.position +=  toTarget * deltaTime * speedOfMovement 
 									+ 0.004f * toTarget.normalized;
 				}
 				
-				buttonColor.a = Mathf.Min(buttonColor.a + 5f * Time.fixedDeltaTime, Alpha);
+				buttonColor.a = Mathf.Min(buttonColor.a + 5f * deltaTime, Alpha);
 			}
 		} else {
 			if(time > 0) {
-				time -= Time.fixedDeltaTime * 1000;
+				time -= deltaTime * 1000;
 				return;
 			} else {
 				if(transform.position == originalPosition && buttonColor.a == 0f) {
@@ -129,7 +134,7 @@ public class AnimatedButton : MonoBehaviour {
 					if(toTarget.sqrMagnitude < distanceLimit) {
 						transform.position = originalPosition;
 					} else {
-						transform.position += toTarget.normalized * ((Destination - transform.position + offset).sqrMagnitude + 0.1f ) * Time.fixedDeltaTime * speedOfMovement 
+						transform.position += toTarget.normalized * ((Destination - transform.position + offset).sqrMagnitude + 0.1f ) * deltaTime * speedOfMovement 
 									+ 0.004f * toTarget.normalized;
 					}
 				}
@@ -138,7 +143,7 @@ public class AnimatedButton : MonoBehaviour {
 					// fast out
 					return;
 				} else {
-					buttonColor.a = Mathf.Max(buttonColor.a - 5f * Time.fixedDeltaTime, 0f);
+					buttonColor.a = Mathf.Max(buttonColor.a - 5f * deltaTime, 0f);
 				}
 			}
 		}
