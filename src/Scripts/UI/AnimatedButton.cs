@@ -33,8 +33,8 @@ public class AnimatedButton : MonoBehaviour {
         originalPosition = transform.position;
 		lastUpdateTime = Time.realtimeSinceStartup;
 		transform.localScale = new Vector3(
-			( (float)guiTexture.pixelInset.width / designerResolution.x) + transform.localScale.x - ((float)guiTexture.pixelInset.width / (float)Screen.width),
-			( (float)guiTexture.pixelInset.height / designerResolution.y) + transform.localScale.y - ((float)guiTexture.pixelInset.height / (float)Screen.height),
+			( guiTexture.pixelInset.width / designerResolution.x) + transform.localScale.x - (guiTexture.pixelInset.width / Screen.width),
+			( guiTexture.pixelInset.height / designerResolution.y) + transform.localScale.y - (guiTexture.pixelInset.height / Screen.height),
 			1f);
 
 		if( !label )

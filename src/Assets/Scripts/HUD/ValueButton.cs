@@ -63,7 +63,7 @@ public class ValueButton : MonoBehaviour {
     protected void Update () {
         if (coolDown > 0.0f)
         {
-            coolDown -= Time.deltaTime / UnityEngine.Time.timeScale;
+            coolDown -= Time.deltaTime / Time.timeScale;
             transform.renderer.material.SetFloat("_Cooldown", coolDown / maxCoolDown);
         }
         else
