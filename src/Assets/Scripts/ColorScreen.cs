@@ -24,7 +24,6 @@ public class ColorScreen : MenuScreen
 	public override void Start() {
 		confirmDialogVisible = false;
 		int row;
-		Texture2D bla = Resources.Load("Textures/Menu/ColorButton") as Texture2D;
 		for(int i = 0; i < numberOfColors; i++) {
 			row = Mathf.FloorToInt(i/8.0f);
 			colorButtons[i] = new GameObject(i.ToString());

@@ -41,7 +41,6 @@ public class CountDown : ValueIcon {
   }
 
   private void Update() {
-    float dt = Time.deltaTime * 0.5f;
     outerColor.r = Mathf.Max(outerColor.r - Time.deltaTime, 1.0f - Time.timeScale);
     outerColor.b = Time.timeScale;
     outerColor.g = 1.0f;
@@ -53,7 +52,7 @@ public class CountDown : ValueIcon {
 	  Value = slowmotionTimeValue;
 	  if (slowmotionTimeValue <= 0.0f) {
 	    slowmotionEnabled = false;
-	    maxValue = (float)maxTime;
+	    maxValue = maxTime;
 	  }
     }
     else {

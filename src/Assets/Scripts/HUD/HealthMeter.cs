@@ -37,15 +37,14 @@ public class HealthMeter : ValueIcon {
     if (gameOver)
       return;
 
-    float dt = Time.deltaTime * 0.5f;
     outerColor.b = Mathf.Max(outerColor.b - Time.deltaTime, 0.0f);
     outerColor.g = Mathf.Max(outerColor.g - Time.deltaTime, 0.0f);
     outerColor.a = Mathf.Max(outerColor.a - Time.deltaTime, 0.235f);
 
     if (healthValue <= 0.0f) {
           gameOver = true;
-		UnityEngine.Time.timeScale = Indestructible<Settings>.Instance.DefaultTimeScale;
-        UnityEngine.Time.fixedDeltaTime = Indestructible<Settings>.Instance.DefaultFixedDeltaTime;
+		Time.timeScale = Indestructible<Settings>.Instance.DefaultTimeScale;
+        Time.fixedDeltaTime = Indestructible<Settings>.Instance.DefaultFixedDeltaTime;
         InGameMenu.Instance.ShowGameOverScreen();
       }
   }
