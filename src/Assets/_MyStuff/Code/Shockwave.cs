@@ -49,7 +49,7 @@ public class Shockwave : MonoBehaviour {
 		if (other.tag == "Obstacle") {
 			float rot = other.gameObject.transform.eulerAngles.x - 270;
 
-			hitEffect.startRotation = 0.0174532925f * (followerCam.transform.eulerAngles.z + rot + 90);
+			hitEffect.startRotation = Mathf.Deg2Rad * (followerCam.transform.eulerAngles.z + rot + 90);
 			particleSystem.Play();
 			hitEffect.Play();
 			followerCam.Shake(.8f);
